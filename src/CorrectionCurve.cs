@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Linq;
+using AcousticInspectionDataTypes;
+
+namespace MathildaCrossHatchGUI.Controllers
+{
+    /// <summary>
+    /// Per angle (Ctp[1]), the average peak-to-peak amplitude, kept separately for even and odd
+    /// Ctp[0]. Correct scales each vector so that its angle matches the maximum level of its
+    /// parity.
+    /// </summary>
+    public class CorrectionCurve
+    {
+        int _evenLevel;
+        int _oddLevel;
+        Dictionary<int, int> _evenLevels = new Dictionary<int, int>();
+        Dictionary<int, int> _evenCounts = new Dictionary<int, int>();
+        Dictionary<int, int> _oddLevels = new Dictionary<int, int>();
+        Dictionary<int, int> _oddCounts = new Dictionary<int, int>();
+        public CorrectionCurve(AcousticInspectionData data)
+        {
+            foreach (A1560V01AcousticInspectionVector vector in data)
+            {
+                if (vector != null)
+                {
+                    var ctpTheta = vector.Ctp[1];
+
+                    var ctpIndex = vector.Ctp[0];
+                    var curvePoints = (ctpIndex % 2 == 0) ? _evenLevels : _oddLevels;
+                    var counts = (ctpIndex % 2 == 0) ? _evenCounts : _oddCounts;
+
+                    var value = ProcessingController.MaxAmplitudeValue(vector, 0, vector.Count - 1);
+                    if (counts.ContainsKey(ctpTheta))
+                    {
+                        counts[ctpTheta] += 1;
+                        // Incremental integer mean; truncation in each term biases the result low.
+                        curvePoints[ctpTheta] = curvePoints[ctpTheta] * (counts[ctpTheta] - 1) / counts[ctpTheta]
+                            + value / counts[ctpTheta];
+                    }
+                    else
+                    {
+                        counts[ctpTheta] = 1;
+                        curvePoints[ctpTheta] = value;
+                    }
+                }
+            }
+            // Aggregate throws if either parity received no vectors, so the data must contain both
+            // even and odd Ctp[0].
+            _evenLevel = _evenLevels.Aggregate((l, r) => l.Value > r.Value ? l : r).Value;
+            _oddLevel = _oddLevels.Aggregate((l, r) => l.Value > r.Value ? l : r).Value;
+        }
+
+        public void Correct(AcousticInspectionVector vector)
+        {
+            int ctpTheta;
+            int ctpIndex;
+            var typedVector = vector as A1560V01AcousticInspectionVector;
+            if (typedVector != null)
+            {
+                ctpTheta = typedVector.Ctp[1];
+                ctpIndex = typedVector.Ctp[0];
+            }
+            else
+            {
+                return;
+            }
+            var curve = ctpIndex % 2 == 0 ? _evenLevels : _oddLevels;
+            var level = ctpIndex % 2 == 0 ? _evenLevel : _oddLevel;
+
+            for (var i = 0; i < vector.Count; ++i)
+            {
+                // Throws if this angle was not in the take, or if its level is zero. For example,
+                // level 1000 with curve 500 doubles each sample; the result is cast back to short
+                // and can wrap.
+                int val = (vector[i] * level) / curve[ctpTheta];
+                vector[i] = (short) val;
+            }
+        }
+
+        public void Correct(AcousticInspectionData vectors)
+        {
+            for (var i = 0; i < vectors.Count; ++i)
+            {
+                Correct(vectors[i]);
+            }
+        }
+
+        public AcousticInspectionData Data
+        {
+            get
+            {
+                // Exposes only the even-parity curve, one single-sample vector per angle.
+                var data = new AcousticInspectionData(_evenLevels.Count);
+                foreach (var vector in _evenLevels)
+                {
+                    var typedVector = new A1560V01AcousticInspectionVector();
+                    typedVector.Ctp = new int[3] { 0, vector.Key, 0 };
+                    typedVector.Add((short) vector.Value);
+                    data.Add(typedVector);
+                }
+                return data;
+            }
+        }
+    }
+}
