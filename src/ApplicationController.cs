@@ -189,9 +189,9 @@ namespace MathildaCrossHatchGUI.Controllers
                 _plotCorrected = value;
                 if (_plotCorrected)
                 {
-                    // The curve is captured from ProcessingController when this is set; a curve
-                    // taken later through TakeToCorrection is not seen here.
-                    SetVisualizationPreProcessor(new CorrectionCurveApplyingProcessor(_processingController.CorrectionCurve));
+                    // Corrects with the curve taken last; TakeToCorrection sets this again to hand
+                    // on a newer curve. With no curve taken yet, data passes unchanged.
+                    SetVisualizationPreProcessor(new CorrectionCurveApplyingProcessor(_correctionCurve));
                 }
                 else
                 {
@@ -207,6 +207,7 @@ namespace MathildaCrossHatchGUI.Controllers
             // storage enabled and a non-empty take.
             _correctionCurve = new CorrectionCurve(_storageController.RamData);
             _mainViewController.CorrectionCurve = _correctionCurve;
+            PlotCorrected = _plotCorrected;
         }
 
         public void StartTake()
