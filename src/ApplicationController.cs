@@ -204,8 +204,12 @@ namespace MathildaCrossHatchGUI.Controllers
         public void TakeToCorrection()
         {
             // Builds the curve from everything stored since the last StartTake. This needs RAM
-            // storage enabled and a non-empty take.
-            _correctionCurve = new CorrectionCurve(_storageController.RamData);
+            // storage enabled and a non-empty take. Storing waits while the take is read.
+            var ramData = _storageController.RamData;
+            lock (ramData)
+            {
+                _correctionCurve = new CorrectionCurve(ramData);
+            }
             _mainViewController.CorrectionCurve = _correctionCurve;
             PlotCorrected = _plotCorrected;
         }

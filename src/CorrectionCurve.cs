@@ -32,10 +32,9 @@ namespace MathildaCrossHatchGUI.Controllers
                     var value = ProcessingController.MaxAmplitudeValue(vector, 0, vector.Count - 1);
                     if (counts.ContainsKey(ctpTheta))
                     {
+                        // Summed here; divided by the count below for the integer mean.
                         counts[ctpTheta] += 1;
-                        // Incremental integer mean; truncation in each term biases the result low.
-                        curvePoints[ctpTheta] = curvePoints[ctpTheta] * (counts[ctpTheta] - 1) / counts[ctpTheta]
-                            + value / counts[ctpTheta];
+                        curvePoints[ctpTheta] += value;
                     }
                     else
                     {
@@ -43,6 +42,14 @@ namespace MathildaCrossHatchGUI.Controllers
                         curvePoints[ctpTheta] = value;
                     }
                 }
+            }
+            foreach (var ctpTheta in _evenCounts.Keys.ToList())
+            {
+                _evenLevels[ctpTheta] /= _evenCounts[ctpTheta];
+            }
+            foreach (var ctpTheta in _oddCounts.Keys.ToList())
+            {
+                _oddLevels[ctpTheta] /= _oddCounts[ctpTheta];
             }
             // Aggregate throws if either parity received no vectors, so the data must contain both
             // even and odd Ctp[0].

@@ -149,15 +149,15 @@ namespace MathildaCrossHatchGUI.Controllers
         List<short> _hPlotVector;
         int _averageHplotValue;
         int _averageCount;
+        int _hPlotSum;
         public void DrawHplot(AcousticInspectionData data)
         {
             foreach (var vector in data)
             {
+                // Integer mean, sum / count, of the amplitudes since the last refresh.
                 _averageCount++;
-                // Running mean in integer arithmetic. Each term is truncated, so for 3 vectors of
-                // 5 the result is 0*0/1+5/1=5, 5*1/2+5/2=4, 4*2/3+5/3=3, which drifts below the
-                // true mean.
-                _averageHplotValue = _averageHplotValue * (_averageCount - 1) / _averageCount + vector[0] / _averageCount;
+                _hPlotSum += vector[0];
+                _averageHplotValue = _hPlotSum / _averageCount;
             }
 
 
@@ -189,9 +189,9 @@ namespace MathildaCrossHatchGUI.Controllers
             }
 
             _hPlotVector[_hPlotVector.Count - 1] = (short)_averageHplotValue;
-            // Only the count is reset, so the next average restarts from the new first vector,
-            // since its weight becomes 1.
+            // The next average starts from the next vector.
             _averageCount = 0;
+            _hPlotSum = 0;
 
             PlotVector(_hPlotVector);
         }
@@ -205,8 +205,12 @@ namespace MathildaCrossHatchGUI.Controllers
         /// </summary>
         public void DrawBscan(AcousticInspectionData data)
         {
-            // Correct modifies the vectors in place before they are plotted.
-            CorrectionCurve?.Correct(data);
+            // Correct modifies the vectors in place before they are plotted. The correction view
+            // draws the curve as taken.
+            if (MainLogicControllerModel.VisualizationType != VisualizationType.CORRECTION)
+            {
+                CorrectionCurve?.Correct(data);
+            }
 
             foreach (A1560V01AcousticInspectionVector vector in data)
             {

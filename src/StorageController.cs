@@ -12,7 +12,7 @@ namespace MathildaCrossHatchGUI.Controllers
 
         /// <summary>
         /// Written on the queue thread and replaced by ReceivedDataRamStorageClear on the caller's
-        /// thread.
+        /// thread. It is written under a lock on itself, so a reader locks it too.
         /// </summary>
         public AcousticInspectionData RamData { private set; get; } = new AcousticInspectionData();
         ProcessingQueue<AcousticInspectionData> _queue;
@@ -26,7 +26,16 @@ namespace MathildaCrossHatchGUI.Controllers
 
         public void OnDataReceived(AcousticInspectionData data)
         {
-            _queue.QueueData(data);
+            // Copied before later stages change the vectors in place, so that a take keeps them as
+            // they were received.
+            var received = new AcousticInspectionData(data.Count);
+            foreach (A1560V01AcousticInspectionVector vector in data)
+            {
+                var copy = new A1560V01AcousticInspectionVector { Ctp = vector.Ctp, PacketNo = vector.PacketNo };
+                copy.AddRange(vector);
+                received.Add(copy);
+            }
+            _queue.QueueData(received);
         }
 
         public void ReceivedDataRamStorageClear()
@@ -40,7 +49,11 @@ namespace MathildaCrossHatchGUI.Controllers
             if (ReceivedDataRamStorageEnabled)
             {
                 // Storing is skipped entirely while disabled; vectors arriving then are lost.
-                RamData.AddRange(data);
+                var ramData = RamData;
+                lock (ramData)
+                {
+                    ramData.AddRange(data);
+                }
             }
         }
 

@@ -69,16 +69,17 @@ namespace MathildaCrossHatchGUI.Tests
         }
 
         [Theory]
-        [InlineData(VisualizationType.BSCAN)]
-        [InlineData(VisualizationType.CSCAN)]
-        public void ScanViewsPlotOnePointPerAngle(VisualizationType type)
+        [InlineData(VisualizationType.BSCAN, 1000, 1200)]
+        [InlineData(VisualizationType.CSCAN, 600, 800)]
+        public void ScanViewsPlotOnePointPerAngle(VisualizationType type, double highestFrom, double highestTo)
         {
             Start();
             _controller.VisualizationType = type;
             WaitFor(() => _model.DataPoints.Count == A1560.AngleSteps);
+            // The B-scan shows gate amplitudes, peak to peak; the C-scan first samples, which the
+            // stand-in keeps to its echo amplitude, at most 800.
             var values = _model.DataPoints.Select(p => p.Y).ToList();
-            // The B-scan shows gate amplitudes, the C-scan first samples; neither is flat.
-            Assert.True(values.Min() > 100);
+            Assert.InRange(values.Max(), highestFrom, highestTo);
             Assert.True(values.Max() - values.Min() > 100);
         }
 
@@ -104,6 +105,57 @@ namespace MathildaCrossHatchGUI.Tests
             var ctp = _model.VectorCTPText;
             WaitFor(() => _model.VectorCTPText != ctp);
             Assert.Equal(kept, _model.VectorNumText);
+        }
+
+        [Theory]
+        [InlineData(VisualizationType.ASCAN)]
+        [InlineData(VisualizationType.BSCAN)]
+        public void TakeGivesCurveThatCorrectionViewDrawsWithItsShape(VisualizationType takenIn)
+        {
+            Start(internalFile: true);
+            _controller.VisualizationType = takenIn;
+            _controller.StartTake();
+            WaitForFullTurn();
+            _controller.TakeToCorrection();
+
+            // The view draws the even probe's curve, which the stand-in peaks at 90 degrees and the
+            // live B-scan, showing the odd probe, at 0 degrees.
+            _controller.VisualizationType = VisualizationType.CORRECTION;
+            WaitFor(() => _model.DataPoints.Count == A1560.AngleSteps
+                && _model.DataPoints.Single(p => p.X == 90).Y > _model.DataPoints.Single(p => p.X == 0).Y + 100);
+        }
+
+        [Fact]
+        public void PlotCorrectedGivesEveryAscanTheSameAmplitudeAfterATake()
+        {
+            Start(internalFile: true);
+            _controller.PlotCorrected = true;
+            _controller.StartTake();
+            WaitForFullTurn();
+            _controller.TakeToCorrection();
+
+            // Both probes of the stand-in peak at the same level, so corrected A-scans all reach it.
+            Thread.Sleep(100);
+            var amplitudes = Enumerable.Range(0, 10).Select(i =>
+            {
+                var shown = _model.DataPoints;
+                WaitFor(() => _model.DataPoints != shown);
+                return _model.DataPoints.Max(p => p.Y) - _model.DataPoints.Min(p => p.Y);
+            }).ToList();
+            Assert.True(amplitudes.Max() - amplitudes.Min() <= 4, string.Join(" ", amplitudes));
+        }
+
+        [Fact]
+        public void TakeToCorrectionWhileTheDeviceSendsDoesNotOverlapStoring()
+        {
+            Start(internalFile: true);
+            _controller.StartTake();
+            WaitForFullTurn();
+            var stopwatch = Stopwatch.StartNew();
+            while (stopwatch.ElapsedMilliseconds < 1000)
+            {
+                _controller.TakeToCorrection();
+            }
         }
     }
 }

@@ -34,5 +34,34 @@ namespace MathildaCrossHatchGUI.Tests
             gate.OnDataIn(new AcousticInspectionData { Vector(0, 0, 9, 1, 4, -9), Vector(1, 0, 3), Vector(2, 0) });
             Assert.Equal(new short[] { 3, 0 }, output.Select(vector => vector.Single()));
         }
+
+        [Theory]
+        [InlineData(new short[] { 5, 5, 5 }, 5)]
+        [InlineData(new short[] { 5, 4, 6, 6 }, 5)]
+        public void CorrectionCurveLevelIsTheIntegerMeanAmplitudeOfTheTake(short[] amplitudes, int level)
+        {
+            var take = new AcousticInspectionData();
+            foreach (var amplitude in amplitudes)
+            {
+                take.Add(Vector(0, 10, 0, amplitude));
+                take.Add(Vector(1, 10, amplitude, 0));
+            }
+            Assert.Equal(level, new CorrectionCurve(take).Data.Single().Single());
+        }
+
+        [Fact]
+        public void HplotPlotsTheIntegerMeanOfTheAmplitudesSinceTheLastRefresh()
+        {
+            var view = new MainViewController();
+            try
+            {
+                view.DrawHplot(new AcousticInspectionData { Vector(0, 0, 5), Vector(1, 0, 5), Vector(2, 0, 5) });
+                Assert.Equal(5, ((MainViewModel) view.MainViewDataContext).DataPoints.Last().Y);
+            }
+            finally
+            {
+                view.Dispose();
+            }
+        }
     }
 }
