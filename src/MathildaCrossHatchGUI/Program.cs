@@ -18,6 +18,9 @@ namespace MathildaCrossHatchGUI
             {
                 applicationController.Init();
                 Application.EnableVisualStyles();
+                // As Windows Forms does on .NET, an error in a control's job is shown and the
+                // window stays open; under Mono it would end the program.
+                Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, "Error");
                 Application.Run(new MainWindow((MainViewModel) applicationController.MainWindowDataContext));
             }
         }
