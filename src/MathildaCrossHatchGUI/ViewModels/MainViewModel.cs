@@ -82,11 +82,14 @@ namespace MathildaCrossHatchGUI.ViewModels
         }
 
         /// <summary>
-        /// Raises PropertyChanged with an empty name, which stands for every property.
+        /// Raises PropertyChanged for every property.
         /// </summary>
         public void UpdateWidgets()
         {
-            OnPropertyChanged(string.Empty);
+            foreach (var property in GetType().GetProperties())
+            {
+                OnPropertyChanged(property.Name);
+            }
         }
 
         void OnPropertyChanged(string propertyName)
