@@ -159,6 +159,7 @@ namespace MathildaCrossHatchGUI.Controllers
             _storageController?.Dispose();
             _collectedDataPostProcessor?.Dispose();
             _visualizationPreProcessor?.Dispose();
+            _visualizationProcessor?.Dispose();
         }
 
         #region //Data processing parameters
@@ -247,9 +248,9 @@ namespace MathildaCrossHatchGUI.Controllers
                     case VisualizationType.CORRECTION:
                         {
                             SetVisualizationProcessor(new IgnoringAcousticInspectionDataProcessor());
-                            // The correction view ignores live data and plots the curve once. A
-                            // curve must have been taken first.
-                            _mainViewController.OnReceived(_correctionCurve.Data);
+                            // The correction view ignores live data and plots the curve once; before
+                            // any take it plots nothing.
+                            _mainViewController.OnReceived(_correctionCurve?.Data ?? new AcousticInspectionData());
                             break;
                         }
                     case VisualizationType.H_T_PLOT:

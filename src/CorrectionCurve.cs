@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using AcousticInspectionDataTypes;
@@ -77,10 +78,10 @@ namespace MathildaCrossHatchGUI.Controllers
             for (var i = 0; i < vector.Count; ++i)
             {
                 // Throws if this angle was not in the take, or if its level is zero. For example,
-                // level 1000 with curve 500 doubles each sample; the result is cast back to short
-                // and can wrap.
+                // level 1000 with curve 500 doubles each sample; the result is held to the short
+                // range.
                 int val = (vector[i] * level) / curve[ctpTheta];
-                vector[i] = (short) val;
+                vector[i] = (short) Math.Max(Math.Min(val, short.MaxValue), short.MinValue);
             }
         }
 
@@ -102,7 +103,7 @@ namespace MathildaCrossHatchGUI.Controllers
                 {
                     var typedVector = new A1560V01AcousticInspectionVector();
                     typedVector.Ctp = new int[3] { 0, vector.Key, 0 };
-                    typedVector.Add((short) vector.Value);
+                    typedVector.Add((short) Math.Min(vector.Value, short.MaxValue));
                     data.Add(typedVector);
                 }
                 return data;

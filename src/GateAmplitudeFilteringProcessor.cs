@@ -37,7 +37,7 @@ namespace MathildaCrossHatchGUI.Controllers
                     // The incoming vector is reused rather than copied, so upstream holders of the
                     // same instance see it reduced to one sample.
                     vector.Clear();
-                    vector.Add((short) maxAmpl);
+                    vector.Add((short) Math.Min(maxAmpl, short.MaxValue));
                     finalAmplitudeData.Add(vector);
                 }
             }

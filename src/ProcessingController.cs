@@ -44,7 +44,7 @@ namespace MathildaCrossHatchGUI.Controllers
             AcousticInspectionVector finalD = new A1560V01AcousticInspectionVector();
             foreach (AcousticInspectionVector ascan in aScans)
             {
-                finalD.Add( (short)(ascan.Max() - ascan.Min()) );
+                finalD.Add( (short)Math.Min(ascan.Max() - ascan.Min(), short.MaxValue) );
             }
             AcousticInspectionData dScan = new AcousticInspectionData(1);
             dScan.Add(finalD);

@@ -113,6 +113,8 @@ namespace MathildaCrossHatchGUI.Tests
         public void TakeGivesCurveThatCorrectionViewDrawsWithItsShape(VisualizationType takenIn)
         {
             Start(internalFile: true);
+            // Before any take the correction view has no curve to draw.
+            _controller.VisualizationType = VisualizationType.CORRECTION;
             _controller.VisualizationType = takenIn;
             _controller.StartTake();
             WaitForFullTurn();
