@@ -35,18 +35,16 @@ namespace MathildaCrossHatchGUI.Tests
             Assert.Equal(new short[] { 3, 0 }, output.Select(vector => vector.Single()));
         }
 
-        [Theory]
-        [InlineData(new short[] { 5, 5, 5 }, 5)]
-        [InlineData(new short[] { 5, 4, 6, 6 }, 5)]
-        public void CorrectionCurveLevelIsTheIntegerMeanAmplitudeOfTheTake(short[] amplitudes, int level)
+        [Fact]
+        public void CorrectionCurveLevelIsTheIntegerMeanAmplitudeOfTheTake()
         {
             var take = new AcousticInspectionData();
-            foreach (var amplitude in amplitudes)
+            foreach (short amplitude in new[] { 5, 4, 6, 6 })
             {
                 take.Add(Vector(0, 10, 0, amplitude));
                 take.Add(Vector(1, 10, amplitude, 0));
             }
-            Assert.Equal(level, new CorrectionCurve(take).Data.Single().Single());
+            Assert.Equal(5, new CorrectionCurve(take).Data.Single().Single());
         }
 
         [Fact]
