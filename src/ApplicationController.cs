@@ -122,7 +122,7 @@ namespace MathildaCrossHatchGUI.Controllers
         {
             var internalFileExists = File.Exists(@"internal.txt");
 
-            _acousticInspectionDevice = new A1560APICOM.A1560();
+            _acousticInspectionDevice = new A1560();
 
             _processingController = new ProcessingController();
 

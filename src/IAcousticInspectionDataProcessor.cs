@@ -9,7 +9,7 @@ namespace MathildaCrossHatchGUI.Controllers
     /// </summary>
     public interface IAcousticInspectionDataProcessor : IDisposable
     {
-        event System.Action<AcousticInspectionData> DataOut;
+        event Action<AcousticInspectionData> DataOut;
         void OnDataIn(AcousticInspectionData acousticInspectionData);
         void OnVectorIn(AcquisitionData d);
     }
