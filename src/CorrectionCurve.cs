@@ -99,11 +99,11 @@ namespace MathildaCrossHatchGUI.Controllers
             {
                 // Exposes only the even-parity curve, one single-sample vector per angle.
                 var data = new AcousticInspectionData(_evenLevels.Count);
-                foreach (var vector in _evenLevels)
+                foreach (var curvePoint in _evenLevels)
                 {
                     var typedVector = new A1560V01AcousticInspectionVector();
-                    typedVector.Ctp = new int[3] { 0, vector.Key, 0 };
-                    typedVector.Add((short) Math.Min(vector.Value, short.MaxValue));
+                    typedVector.Ctp = new int[3] { 0, curvePoint.Key, 0 };
+                    typedVector.Add((short) Math.Min(curvePoint.Value, short.MaxValue));
                     data.Add(typedVector);
                 }
                 return data;
